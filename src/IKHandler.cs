@@ -229,7 +229,7 @@ namespace DrateRio
 
         public HandIKAgent StartHandIK(HandType type, Transform target)
         {
-            var agent = GetIKAgent<HandIKDatas>();
+            var agent = GetIKAgent<HandIKDatas>(type);
             if (agent == null)
             {
                 agent = new HandIKDatas(Datas, type);
@@ -243,7 +243,7 @@ namespace DrateRio
 
         public HandIKAgent StartHandIK(HandType type, Vector3 targetPosition, Quaternion targetRotation)
         {
-            var agent = GetIKAgent<HandIKDatas>();
+            var agent = GetIKAgent<HandIKDatas>(type);
             if (agent == null)
             {
                 agent = new HandIKDatas(Datas, type);
@@ -262,7 +262,7 @@ namespace DrateRio
 
         public PointIKAgent PointFollow(HandType type, GameObject aim, bool finger = true)
         {
-            var agent = GetIKAgent<PointIKDatas>();
+            var agent = GetIKAgent<PointIKDatas>(type);
             if (agent == null)
             {
                 agent = new PointIKDatas(Datas, type);
@@ -293,9 +293,13 @@ namespace DrateRio
             return data;
         }
 
+        /// <summary>
+        /// Frees that hand through the one hold agent; the other hand stays held.
+        /// </summary>
         public bool StopHoldIK(HandType type)
         {
-            return StopIKAgent<HoldIKDatas>(type);
+            var agent = GetIKAgent<HoldIKDatas>();
+            return agent == null || agent.GetType<HoldIKDatas>().StopHold(type);
         }
 
         public InteractionIKAgent StartInteraction(GameObject target)
