@@ -142,10 +142,16 @@ namespace DrateRio.Tests
             Near(new Vector3(2f, 2f, 3f), hand.Hand.position);
 
             Assert.True(agent.StopHandIK(HandType.Right));
+            agent.StartHandIK(HandType.Left, new Vector3(0f, 5f, 0f), Quaternion.identity);
             var left = agent.StartHandIK(HandType.Left, new Vector3(0f, 1f, 0f), Quaternion.identity);
             MonoBehaviour.PlayFrame();
             Near(new Vector3(0f, 1f, 0f), left.Hand.position);
             Near(new Vector3(2f, 2f, 3f), hand.Hand.position);
+
+            Assert.True(agent.StopHandIK(HandType.Left));
+            left.Hand.position = Vector3.zero;
+            MonoBehaviour.PlayFrame();
+            Near(Vector3.zero, left.Hand.position);
         }
 
         [Fact]
