@@ -355,9 +355,7 @@ namespace DrateRio
         public bool Stop()
         {
             if (IKAgents == null || IKAgents.Count == 0) return true;
-            var list = IKAgents.Values.ToList();
-            var count = list.Count;
-            for (var i = 0; i < count; i++) list[i].Stop();
+            foreach (var agent in IKAgents.Values.ToList()) agent.Stop();
             IKAgents = new Dictionary<string, IIKAgent>();
             return true;
         }
